@@ -1,0 +1,9 @@
+namespace ManagedIndexer
+{
+	/// <summary>
+	/// Empty class with no members.
+	/// </summary>
+	public class Utils
+	{
+	}
+}

@@ -1,0 +1,171 @@
+using System;
+using System.Diagnostics;
+using System.Runtime.InteropServices;
+using System.Threading;
+
+internal partial class Module1
+{
+	/// <summary>
+	/// Reports whether the shared lock object has been created; every lock and scope helper below
+	/// depends on it.
+	/// </summary>
+	[DebuggerStepThrough]
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool HasLockObject()
+	{
+		return cta() != null;
+	}
+
+	/// <summary>
+	/// Scopes nest. The first entry creates the lock object and resets the count, and later entries
+	/// only increment it.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static unsafe void EnterCrtScope()
+	{
+		if (!HasLockObject())
+		{
+			object lockObject = new object();
+			// The exit list is cleared before the lock object is published, so a new scope never
+			// sees a stale list.
+			ExitListPointer = null;
+			csz(lockObject);
+			BufferLength = 0;
+		}
+		BufferLength += 1;
+	}
+
+	/// <summary>
+	/// Each call must pair with EnterCrtScope. When the count returns to zero, ctb is called.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static void LeaveCrtScope()
+	{
+		BufferLength -= 1;
+		if (BufferLength == 0)
+		{
+			ctb();
+		}
+	}
+
+	[DebuggerStepThrough]
+	internal static void EnterLock()
+	{
+		Monitor.Enter(cta());
+	}
+
+	[DebuggerStepThrough]
+	internal static void ExitLock()
+	{
+		Monitor.Exit(cta());
+	}
+
+	/// <summary>
+	/// Takes the lock only when the lock object exists. It returns false instead of throwing when
+	/// no scope is open.
+	/// </summary>
+	[DebuggerStepThrough]
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool TryEnterLock()
+	{
+		bool entered = false;
+		if (HasLockObject())
+		{
+			Monitor.Enter(cta());
+			entered = true;
+		}
+		return entered;
+	}
+
+	/// <summary>
+	/// Releases only when the lock object exists. The caller must hold the lock, or Monitor.Exit
+	/// throws.
+	/// </summary>
+	[DebuggerStepThrough]
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool TryExitLock()
+	{
+		bool exited = false;
+		if (HasLockObject())
+		{
+			Monitor.Exit(cta());
+			exited = true;
+		}
+		return exited;
+	}
+
+	/// <summary>
+	/// Enters a scope and reports whether a lock object now exists.
+	/// </summary>
+	[DebuggerStepThrough]
+	[return: MarshalAs(UnmanagedType.U1)]
+	internal static bool EnterCrtScopeChecked()
+	{
+		EnterCrtScope();
+		return HasLockObject();
+	}
+
+	[DebuggerStepThrough]
+	internal static void ReleaseCrtScope()
+	{
+		BufferLength -= 1;
+		if (BufferLength == 0)
+		{
+			ctb();
+		}
+	}
+
+	/// <summary>
+	/// Allocates 128 bytes, which holds 32 eight-byte entries on a 64-bit process. Begin and end
+	/// start equal, so the list is empty.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static unsafe int _initatexit_m()
+	{
+		int result = 0;
+		if (EnterCrtScopeChecked())
+		{
+			IntPtr buffer = Marshal.AllocHGlobal(128);
+			bcf = (delegate*<void>*)_encode_pointer(buffer.ToPointer());
+			bcg = bcf;
+			bce = 32u;
+			result = 1;
+		}
+		return result;
+	}
+
+	/// <summary>
+	/// Same setup as _initatexit_m, but it returns 1 even when no lock object exists.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static unsafe int _initatexit_app_domain()
+	{
+		if (EnterCrtScopeChecked())
+		{
+			IntPtr buffer = Marshal.AllocHGlobal(128);
+			__onexitbegin_app_domain = (delegate*<void>*)_encode_pointer(buffer.ToPointer());
+			__onexitend_app_domain = __onexitbegin_app_domain;
+			__exit_list_size_app_domain = 32u;
+		}
+		return 1;
+	}
+
+	[DebuggerStepThrough]
+	internal static ModuleHandle GetThisModuleHandle()
+	{
+		return typeof(b.ThisModule).Module.ModuleHandle;
+	}
+
+	/// <summary>
+	/// The token is treated as a metadata method token of this module and resolved to a callable
+	/// native entry point.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static unsafe delegate*<void*> ResolveMethodPointer(delegate*<void*> methodToken)
+	{
+		ModuleHandle moduleHandle = GetThisModuleHandle();
+		RuntimeMethodHandle methodHandle = moduleHandle.ResolveMethodHandle((int)methodToken);
+		IntPtr functionPointer = methodHandle.GetFunctionPointer();
+		return (delegate*<void*>)functionPointer.ToPointer();
+	}
+}
