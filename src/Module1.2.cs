@@ -541,6 +541,56 @@ internal partial class Module1
         return cps;
     }
 
+    //Create the localized display name, in the current UI culture
+    internal static CCServerProxies.Content.Value[] bes(string displayName)
+    {
+        CCServerProxies.Content.Value dispName = new CCServerProxies.Content.Value();
+        dispName.lang = System.Globalization.CultureInfo.CurrentUICulture.Name;
+        dispName.Value1 = displayName;
+        return new CCServerProxies.Content.Value[] { dispName };
+    }
+
+    //Create a Category parameter from a schema parameter, as ParseCategoryParameter does from XML
+    internal static CCServerProxies.Content.CategoryParameter beu(schemaCatParamType schemaParam)
+    {
+        CCServerProxies.Content.CategoryParameter cps = new CCServerProxies.Content.CategoryParameter();
+        // InternalName and UsesDefinition must be valid GUID text, or the Guid constructor throws
+        // FormatException.
+        cps.InternalName = new Guid(schemaParam.InternalName);
+        if (schemaParam.DisplayName != null)
+        {
+            cps.DisplayName = schemaParam.DisplayName.Select(dispName => new CCServerProxies.Content.Value { lang = dispName.lang, Value1 = dispName.Value }).ToArray();
+        }
+        cps.UnitType = schemaParam.ValueType;
+        if (schemaParam.UsesDefinition != null)
+        {
+            cps.BaseParamName = new Guid(schemaParam.UsesDefinition);
+        }
+        cps.isLocalizable = schemaParam.ValueLocalized;
+        cps.isOptional = schemaParam.Optional;
+        cps.isDefOnly = schemaParam.DefinitionOnly;
+        // As in ParseCategoryParameter, NoIndex is the reverse of IndexSearch.
+        cps.NoIndex = !schemaParam.IndexSearch;
+
+        string[,] attrValues = { { "RefName", schemaParam.Mnemonic }, { "AppliesToMember", schemaParam.AppliesToMember }, { "EncodeValues", schemaParam.EncodeValues }, { "_Units", schemaParam.UnitType } };
+        List<CCServerProxies.Content.CategoryAttribute> catAttrs = new List<CCServerProxies.Content.CategoryAttribute>();
+        for (int intAttrIx = 0; intAttrIx < attrValues.GetLength(0); intAttrIx++)
+        {
+            if (attrValues[intAttrIx, 1] != null)
+            {
+                catAttrs.Add(new CCServerProxies.Content.CategoryAttribute { Name = attrValues[intAttrIx, 0], Value = attrValues[intAttrIx, 1] });
+            }
+        }
+        // As in ParseCategoryParameter, the array is always set, even when it is empty.
+        cps.Attributes = catAttrs.ToArray();
+
+        if (schemaParam.CategoryParameter != null)
+        {
+            cps.CategoryParameter1 = schemaParam.CategoryParameter.Select(beu).ToArray();
+        }
+        return cps;
+    }
+
     internal unsafe static CComBSTR* ResetBstr(CComBSTR* thisRef)
     {
         *((int*) thisRef) = 0;

@@ -419,6 +419,26 @@ internal partial class Module1
         return true;
     }
 
+    /// <summary>
+    /// Writes the icon bytes to the file at the path. No bytes, or a write that fails, gives false.
+    /// </summary>
+    [return: MarshalAs(UnmanagedType.U1)]
+    internal unsafe static bool bub(byte[] iconData, char* path)
+    {
+        if (iconData == null || iconData.Length == 0)
+            return false;
+        try
+        {
+            File.WriteAllBytes(new string(path), iconData);
+        }
+        catch (Exception ex)
+        {
+            Debug.WriteLine(ex.ToString());
+            return false;
+        }
+        return true;
+    }
+
     private static bool IsPathInsideFolder(string folder, string filePath)
     {
         // The trailing separator is normalised to exactly one so a sibling such as "C:\lib2" does

@@ -7,8 +7,8 @@ using Connectivity.Library.Common.ContentCenter.Objects.ContentPackage;
 
 internal partial class Module1
 {
-    private const string LibrarySchemaNamespace = "http://www.autodesk.com/msd/plm/schema/library";
-    private const string FamilyTypeName = "Family";
+    internal const string LibrarySchemaNamespace = "http://www.autodesk.com/msd/plm/schema/library";
+    internal const string FamilyTypeName = "Family";
     private const string HealthStatusAspect = "HealthStatus";
 
     internal static Package CreateFamilyPackage()

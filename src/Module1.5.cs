@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics;
+using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Threading;
 
@@ -167,5 +168,44 @@ internal partial class Module1
 		RuntimeMethodHandle methodHandle = moduleHandle.ResolveMethodHandle((int)methodToken);
 		IntPtr functionPointer = methodHandle.GetFunctionPointer();
 		return (delegate*<void*>)functionPointer.ToPointer();
+	}
+
+	/// <summary>
+	/// The lock object that every CRT scope and lock helper above uses; null until a scope opens.
+	/// </summary>
+	private static object LockObject;
+
+	/// <summary>
+	/// The module exit list: its begin and end, encoded as _initatexit_m stores them, and its size
+	/// in slots, like __onexitbegin_app_domain and its siblings.
+	/// </summary>
+	[FixedAddressValueType]
+	internal unsafe static delegate*<void>* bcf;
+
+	[FixedAddressValueType]
+	internal unsafe static delegate*<void>* bcg;
+
+	[FixedAddressValueType]
+	internal static uint bce;
+
+	[DebuggerStepThrough]
+	internal static object cta()
+	{
+		return LockObject;
+	}
+
+	[DebuggerStepThrough]
+	internal static void csz(object lockObject)
+	{
+		LockObject = lockObject;
+	}
+
+	/// <summary>
+	/// Drops the lock object when the last scope ends.
+	/// </summary>
+	[DebuggerStepThrough]
+	internal static void ctb()
+	{
+		LockObject = null;
 	}
 }

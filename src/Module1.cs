@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Security;
+using System.Xml;
 using ATL;
 using C4;
 using Translators;
@@ -72,7 +75,7 @@ internal partial class Module1
 	/// ThisCall: the first argument is the native object the call acts on, and it must point to a
 	/// live, constructed instance.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern AtlValueBlock* ctn(AtlValueBlock* p0);
@@ -81,7 +84,7 @@ internal partial class Module1
 	/// Returns the byte length of a BSTR, not counting the terminator. For a three-character string
 	/// it returns 6. A null BSTR gives 0.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("oleaut32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern uint SysStringByteLen(char* p0);
@@ -90,7 +93,7 @@ internal partial class Module1
 	/// Returns a pointer into the loaded resource data. There is no matching unlock, and the data
 	/// stays valid only while the module that owns it stays loaded.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("kernel32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void* LockResource(void* p0);
@@ -99,7 +102,7 @@ internal partial class Module1
 	/// Throws an MFC exception and never returns, so code after this call in the same branch does
 	/// not run.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern void AfxThrowOleException(int p0);
@@ -115,12 +118,12 @@ internal partial class Module1
 	/// Releases memory from the matching native allocator. Passing memory from a different
 	/// allocator, such as HeapAlloc or SysAllocString, corrupts the heap.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void delete(void* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void cto(void* p0);
@@ -129,7 +132,7 @@ internal partial class Module1
 	/// Must run on a VARIANT before it is handed to VariantCopy. VariantCopy clears the destination
 	/// first, so uninitialized bytes there would be freed as if they were owned data.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("oleaut32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void VariantInit(tagVARIANT* p0);
@@ -137,7 +140,7 @@ internal partial class Module1
 	/// <summary>
 	/// Throws and never returns. Callers use it when an allocation result is null.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern void AfxThrowMemoryException();
@@ -147,7 +150,7 @@ internal partial class Module1
 	/// 2, the result has a byte length of 2. A null source gives an uninitialized buffer of that
 	/// length. The result must be freed with SysFreeString.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("oleaut32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern char* SysAllocStringByteLen(sbyte* p0, uint p1);
@@ -156,7 +159,7 @@ internal partial class Module1
 	/// The process heap is shared and never destroyed, so its handle needs no release. Blocks
 	/// passed to HeapFree with this handle must have come from this same heap.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("kernel32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void* GetProcessHeap();
@@ -165,7 +168,7 @@ internal partial class Module1
 	/// A null name returns the handle of the process executable, not this DLL. The reference count
 	/// is not raised, so the handle must not be freed.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("kernel32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern HINSTANCE__* GetModuleHandleW(char* p0);
@@ -174,7 +177,7 @@ internal partial class Module1
 	/// Returns an HRESULT. On failure the destination is left cleared, so callers must check the
 	/// result before reading it.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("oleaut32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int VariantCopy(tagVARIANT* p0, tagVARIANT* p1);
@@ -183,7 +186,7 @@ internal partial class Module1
 	/// Returns nonzero on success. Freeing the same block twice, or a block from another heap,
 	/// corrupts the heap.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("kernel32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int HeapFree(void* p0, uint p1, void* p2);
@@ -192,7 +195,7 @@ internal partial class Module1
 	/// Returns the value after the increment, which reference counting relies on to tell the first
 	/// holder from the rest. The target must be 4-byte aligned for the operation to be atomic.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("kernel32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int InterlockedIncrement(int* p0);
@@ -201,7 +204,7 @@ internal partial class Module1
 	/// Steps must run in order: FindResourceW, then LoadResource, then LockResource. A null result
 	/// from any step must stop the chain, because the next call would get a null handle.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("kernel32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void* LoadResource(HINSTANCE__* p0, HRSRC__* p1);
@@ -210,7 +213,7 @@ internal partial class Module1
 	/// Returns null when the name or type is not found in the given module. Searching the wrong
 	/// module handle also gives null.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("kernel32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern HRSRC__* FindResourceW(HINSTANCE__* p0, char* p1, char* p2);
@@ -219,7 +222,7 @@ internal partial class Module1
 	/// ThisCall copy-style call: the first pointer is the target and the second the source. The
 	/// target memory must be large enough for the native type.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern NativeStd.exception* ctp(NativeStd.exception* p0, NativeStd.exception* p1);
@@ -228,12 +231,12 @@ internal partial class Module1
 	/// Tears down the object in place. Its memory is not freed here, and the object must not be
 	/// used afterward.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void ctq(NativeStd.exception* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern char* ctr(cl* p0);
@@ -242,12 +245,12 @@ internal partial class Module1
 	/// Two-argument form: the first block is built from the second. Both must point to valid native
 	/// string blocks.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern AtlValueBlock* ctn(AtlValueBlock* p0, AtlValueBlock* p1);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern AtlValueBlock* ctn(AtlValueBlock* p0, char* p1);
@@ -256,27 +259,27 @@ internal partial class Module1
 	/// Destroys the native string block in place. Every block built by a ctn overload needs exactly
 	/// one such call, or its buffer leaks.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void cts(AtlValueBlock* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern AtlValueBlock* ctt(AtlValueBlock* p0, char* p1);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern NativeStd.ExceptionMessageData* ctu(NativeStd.ExceptionMessageData* p0, NativeStd.ExceptionMessageData* p1);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void ctv(NativeStd.ExceptionMessageData* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern sbyte* ctw(NativeStd.ExceptionMessageData* p0);
@@ -285,22 +288,22 @@ internal partial class Module1
 	/// Built with a string manager from AfxGetStringManager. The block and the manager must agree,
 	/// or buffers get freed by the wrong owner.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern cl* ctx(cl* p0, IAtlStringMgr* p1);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void cty(cl* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern NativeStd.NativeEndPoint* ctz(NativeStd.NativeEndPoint* p0, NativeStd.NativeEndPoint* p1);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern NativeStd.NativePqSlot* cua(NativeStd.NativePqSlot* p0, NativeStd.NativePqSlot* p1);
@@ -308,7 +311,7 @@ internal partial class Module1
 	/// <summary>
 	/// Accepts null and does nothing for it. A BSTR must be freed only once.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("oleaut32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void SysFreeString(char* p0);
@@ -327,7 +330,7 @@ internal partial class Module1
 	/// <summary>
 	/// Returns the process-wide MFC string manager. It is not released by callers.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern IAtlStringMgr* AfxGetStringManager();
@@ -336,17 +339,17 @@ internal partial class Module1
 	/// These __Cxx helpers form one unit that lets managed frames take part in native C++ exception
 	/// handling. Register and Unregister calls must pair on every path.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern int __CxxQueryExceptionSize();
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int __CxxDetectRethrow(void* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void cud(XMLNode* p0);
@@ -355,7 +358,7 @@ internal partial class Module1
 	/// Native bool is one byte. U1 marshaling reads only that byte, whereas the default four-byte
 	/// BOOL would read stray bytes as true.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
@@ -365,7 +368,7 @@ internal partial class Module1
 	/// Must follow each successful register call, including when the handler leaves by throwing.
 	/// Otherwise the runtime's exception object list stays corrupt.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void __CxxUnregisterExceptionObject(void* p0, int p1);
@@ -374,7 +377,7 @@ internal partial class Module1
 	/// Decides whether a native exception matches a handler. It returns a filter code rather than
 	/// handling the exception itself.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int __CxxExceptionFilter(void* p0, void* p1, int p2, void* p3);
@@ -383,12 +386,12 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern XMLNode* cuf(CPrivateCache* p0, XMLNode* p1, char* p2, char* p3);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int __CxxRegisterExceptionObject(void* p0, void* p1);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern NativeStd.ExceptionMessageData* ctu(NativeStd.ExceptionMessageData* p0, sbyte* p1);
@@ -397,7 +400,7 @@ internal partial class Module1
 	/// The size is a 32-bit count in bytes. Memory from here must be released through delete, not
 	/// HeapFree or free.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void* @new(uint p0);
@@ -405,22 +408,94 @@ internal partial class Module1
 	/// <summary>
 	/// Raises a native C++ exception described by the throw info. It never returns.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void _CxxThrowException(void* p0, _s__ThrowInfo* p1);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern Centrum* cug();
+	public unsafe static Centrum* cug()
+	{
+		// The wrappers keep raw pointers, so the centrum and its configurations live in unmanaged
+		// memory that never moves.
+		lock (CentrumLock)
+		{
+			if (TheCentrum == null)
+			{
+				Centrum* centrum = (Centrum*)Marshal.AllocHGlobal(sizeof(Centrum));
+				centrum->Main = NewLibraryConfig();
+				centrum->Inherited = NewLibraryConfig();
+				centrum->Libraries = null;
+				centrum->LibraryCount = 0;
+				TheCentrum = centrum;
+			}
+			return TheCentrum;
+		}
+	}
 
 	/// <summary>
 	/// Same U1 rule as the other native bool returns: only the low byte carries the result.
 	/// </summary>
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
-	public unsafe static extern bool cuh(Centrum* p0);
+	public unsafe static bool cuh(Centrum* p0)
+	{
+		CCServerProxies.Content.LibraryInfo[] serverLibraries;
+		try
+		{
+			serverLibraries = CCServerProxies.Content.ContentServiceMethods.GetLibraries(new Connectivity.Library.Common.ContentCenter.Objects.SignInUtil().GetAnonymousSecurityContext());
+		}
+		catch (Exception ex)
+		{
+			Debug.WriteLine(ex.ToString());
+			return false;
+		}
+		// Every library on the server, then each long id that a configuration names and the
+		// server lacks.
+		Dictionary<int, CCServerProxies.Content.LibraryInfo> libraryInfos = new Dictionary<int, CCServerProxies.Content.LibraryInfo>();
+		foreach (CCServerProxies.Content.LibraryInfo serverLibrary in serverLibraries)
+		{
+			libraryInfos.Add(serverLibrary.LongId, serverLibrary);
+		}
+		List<int> longIds = new List<int>(libraryInfos.Keys);
+		foreach (CLibraryConfig* config in new CLibraryConfig*[] { p0->Main, p0->Inherited })
+		{
+			for (int i = 0; i < config->Count; i++)
+			{
+				if (!longIds.Contains(config->Descriptions[i].LongId))
+				{
+					longIds.Add(config->Descriptions[i].LongId);
+				}
+			}
+		}
+		Library** libraries = (Library**)Marshal.AllocHGlobal(Math.Max(1, longIds.Count) * sizeof(Library*));
+		for (int i = 0; i < longIds.Count; i++)
+		{
+			// A library met before keeps its memory, so pointers taken from an earlier refresh
+			// stay valid.
+			Library* library = FindLibrary(p0, longIds[i]);
+			if (library == null)
+			{
+				library = (Library*)Marshal.AllocHGlobal(sizeof(Library));
+			}
+			CCServerProxies.Content.LibraryInfo serverLibrary;
+			libraryInfos.TryGetValue(longIds[i], out serverLibrary);
+			CLibraryDescription* main = FindDescription(p0->Main, longIds[i]);
+			CLibraryDescription* inherited = FindDescription(p0->Inherited, longIds[i]);
+			library->LongId = longIds[i];
+			library->Available = serverLibrary != null;
+			library->Standard = serverLibrary != null && serverLibrary.IsStandard;
+			library->ConfiguredAsMain = main != null;
+			library->ConfiguredAsInherited = inherited != null;
+			library->Configured = main != null || inherited != null;
+			library->ReadOnly = (serverLibrary != null && serverLibrary.IsReadOnly) || (main != null && main->ReadOnly) || (inherited != null && inherited->ReadOnly);
+			libraries[i] = library;
+		}
+		Marshal.FreeHGlobal((IntPtr)p0->Libraries);
+		p0->Libraries = libraries;
+		p0->LibraryCount = longIds.Count;
+		return true;
+	}
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
@@ -436,13 +511,17 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern Library* cuk(Centrum* p0, AtlValueBlock* p1);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern CLibraryConfig* cul(Centrum* p0);
+	public unsafe static CLibraryConfig* cul(Centrum* p0)
+	{
+		return p0->Main;
+	}
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern CLibraryConfig* cum(Centrum* p0);
+	public unsafe static CLibraryConfig* cum(Centrum* p0)
+	{
+		return p0->Inherited;
+	}
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
@@ -452,17 +531,17 @@ internal partial class Module1
 	/// Reports an invalid argument through the runtime's handler, which by default ends the
 	/// process.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern void _invalid_parameter_noinfo();
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern NativeStd.exception* ctp(NativeStd.exception* p0, sbyte** p1);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern NativeStd.exception* ctp(NativeStd.exception* p0);
@@ -495,29 +574,39 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern AtlValueBlock* cuu(Library* p0, AtlValueBlock* p1);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern int cuv(Library* p0);
+	public unsafe static int cuv(Library* p0)
+	{
+		return p0->LongId;
+	}
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
-	public unsafe static extern bool cuw(Library* p0);
+	public unsafe static bool cuw(Library* p0)
+	{
+		return p0->ReadOnly;
+	}
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
-	public unsafe static extern bool cux(Library* p0);
+	public unsafe static bool cux(Library* p0)
+	{
+		return p0->Configured;
+	}
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
-	public unsafe static extern bool cuy(Library* p0);
+	public unsafe static bool cuy(Library* p0)
+	{
+		return p0->ConfiguredAsMain;
+	}
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
-	public unsafe static extern bool cuz(Library* p0);
+	public unsafe static bool cuz(Library* p0)
+	{
+		return p0->ConfiguredAsInherited;
+	}
 
 	/// <summary>
 	/// Two overloads share this name, one taking a string block and one a library object. The
@@ -528,27 +617,96 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	public unsafe static extern bool cva(AtlValueBlock* p0);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
-	public unsafe static extern bool cva(Library* p0);
+	public unsafe static bool cva(Library* p0)
+	{
+		return p0->Standard;
+	}
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
-	public unsafe static extern bool cvb(Library* p0);
+	public unsafe static bool cvb(Library* p0)
+	{
+		return p0->Available;
+	}
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern int cvc(CLibraryConfig* p0, char* p1);
+	public unsafe static int cvc(CLibraryConfig* p0, char* p1)
+	{
+		XmlDocument document = new XmlDocument();
+		try
+		{
+			document.LoadXml(new string(p1));
+		}
+		catch (XmlException ex)
+		{
+			Debug.WriteLine(ex.ToString());
+			// E_FAIL, and the configuration keeps what it held.
+			return unchecked((int)0x80004005);
+		}
+		XmlNodeList libraryNodes = document.SelectNodes("//Library");
+		CLibraryDescription* descriptions = (CLibraryDescription*)Marshal.AllocHGlobal(Math.Max(1, libraryNodes.Count) * sizeof(CLibraryDescription));
+		for (int i = 0; i < libraryNodes.Count; i++)
+		{
+			XmlElement libraryElement = (XmlElement)libraryNodes[i];
+			descriptions[i].LongId = int.Parse(libraryElement.GetAttribute("LongId"));
+			// A missing ReadOnly attribute reads as false.
+			descriptions[i].ReadOnly = libraryElement.GetAttribute("ReadOnly") == "true";
+		}
+		Marshal.FreeHGlobal((IntPtr)p0->Descriptions);
+		p0->Descriptions = descriptions;
+		p0->Count = libraryNodes.Count;
+		return 0;
+	}
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int cvd(CLibraryConfig* p0, char** p1);
 
-	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static extern void cve(CLibraryConfig* p0);
+	public unsafe static void cve(CLibraryConfig* p0)
+	{
+		Marshal.FreeHGlobal((IntPtr)p0->Descriptions);
+		p0->Descriptions = null;
+		p0->Count = 0;
+	}
+
+	private static readonly object CentrumLock = new object();
+
+	private unsafe static Centrum* TheCentrum;
+
+	private unsafe static CLibraryConfig* NewLibraryConfig()
+	{
+		CLibraryConfig* config = (CLibraryConfig*)Marshal.AllocHGlobal(sizeof(CLibraryConfig));
+		config->Descriptions = null;
+		config->Count = 0;
+		return config;
+	}
+
+	private unsafe static Library* FindLibrary(Centrum* centrum, int longId)
+	{
+		for (int i = 0; i < centrum->LibraryCount; i++)
+		{
+			if (centrum->Libraries[i]->LongId == longId)
+			{
+				return centrum->Libraries[i];
+			}
+		}
+		return null;
+	}
+
+	private unsafe static CLibraryDescription* FindDescription(CLibraryConfig* config, int longId)
+	{
+		for (int i = 0; i < config->Count; i++)
+		{
+			if (config->Descriptions[i].LongId == longId)
+			{
+				return config->Descriptions + i;
+			}
+		}
+		return null;
+	}
 
 	/// <summary>
 	/// Out-parameter overload: on false, the description pointer must not be read.
@@ -571,43 +729,43 @@ internal partial class Module1
 	/// Handles overlapping ranges. If the destination size is smaller than the count, it copies
 	/// nothing and returns an error code instead of writing past the buffer.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int memmove_s(void* p0, uint p1, void* p2, uint p3);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void cvh(cl* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
 	public unsafe static extern bool cvi(cl* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern AtlValueBlock* ctt(AtlValueBlock* p0, AtlValueBlock* p1);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern AtlValueBlock* cvj(AtlValueBlock* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern char* cvk(AtlValueBlock* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int cvl(AtlValueBlock* p0, char* p1);
 
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern void AfxThrowInvalidArgException();
@@ -615,7 +773,7 @@ internal partial class Module1
 	/// <summary>
 	/// The section must not be held by any thread, and must not be entered again after this call.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("kernel32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void DeleteCriticalSection(_RTL_CRITICAL_SECTION* p0);
@@ -624,55 +782,55 @@ internal partial class Module1
 	/// Returns an HRESULT. It puts a COM object into the running state and fails if the object
 	/// cannot start.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("ole32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int OleRun(IUnknown* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern XMLNode* cvn(XMLNode* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
 	public unsafe static extern bool cvo(XMLNode* p0, char* p1, char* p2);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
 	public unsafe static extern bool cue(XMLNode* p0, char* p1, AtlValueBlock* p2);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern XMLNode* cvp(XMLNode* p0, XMLNode* p1, char* p2, char* p3, char* p4, char* p5, char* p6, char* p7, char* p8, char* p9);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
 	public unsafe static extern bool cvq(XMLNode* p0, char* p1, XMLNode* p2);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern XMLNode* cvr(XMLNode* p0, XMLNode* p1, XMLNode* p2);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern CStringArray* cvs(CStringArray* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void cvt(CStringArray* p0, int p1, AtlValueBlock* p2);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void cvu(CStringArray* p0);
@@ -682,17 +840,17 @@ internal partial class Module1
 	/// return negative, zero or positive like strcmp, so comparing the result with zero misreads
 	/// "less".
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("oleaut32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int VarBstrCmp(char* p0, char* p1, uint p2, uint p3);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern XMLParser* cvv(XMLParser* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void cvw(XMLParser* p0);
@@ -701,36 +859,36 @@ internal partial class Module1
 	/// Two overloads take either a raw wide string pointer or a CComBSTR. The CComBSTR form keeps
 	/// ownership in the wrapper.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
 	public unsafe static extern bool cvx(XMLParser* p0, char** p1);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
 	public unsafe static extern bool cvx(XMLParser* p0, CComBSTR* p1);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
 	public unsafe static extern bool cvy(XMLParser* p0, char* p1);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
 	public unsafe static extern bool cvz(XMLParser* p0, char* p1);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern XMLNode* cwa(XMLParser* p0, XMLNode* p1);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern XMLNode* cwb(XMLParser* p0, XMLNode* p1, char* p2, char* p3, char* p4, char* p5, char* p6, char* p7);
@@ -739,7 +897,7 @@ internal partial class Module1
 	/// Returns the value after the decrement. A result of zero is the signal that the last
 	/// reference is gone.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("kernel32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int InterlockedDecrement(int* p0);
@@ -748,7 +906,7 @@ internal partial class Module1
 	/// Returns an HRESULT. On failure the out pointer is set to null, so it must be checked before
 	/// use. On success the caller owns one reference.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("ole32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int CoCreateInstance(_GUID* p0, IUnknown* p1, uint p2, _GUID* p3, void** p4);
@@ -757,17 +915,17 @@ internal partial class Module1
 	/// Returns null for a null input or when out of memory. The result must be freed with
 	/// SysFreeString.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("oleaut32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern char* SysAllocString(char* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern AtlValueBlock* ctn(AtlValueBlock* p0, sbyte* p1);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern AtlValueBlock* cwc(AtlValueBlock* p0, char* p1);
@@ -775,7 +933,7 @@ internal partial class Module1
 	/// <summary>
 	/// Returns a pointer to the host application object, which may be null when no host is running.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern Application* GetInventorApplication();
@@ -788,7 +946,7 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int cwd(char* p0, char* p1, Application* p2, AtlValueBlock* p3);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int cwe(char* p0, char** p1);
@@ -797,27 +955,27 @@ internal partial class Module1
 	/// ThisCall reading from an MFC archive into a caller buffer. The return is the count of bytes
 	/// actually read, which can be less than requested at end of data.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern uint cwf(CArchive* p0, void* p1, uint p2);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void cwg(CArchive* p0, void* p1, uint p2);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern uint cwh(CArchive* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void cwi(CArchive* p0, uint p1);
 
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void cwj(CArchive* p0, AtlValueBlock* p1, int p2);
@@ -826,7 +984,7 @@ internal partial class Module1
 	/// Unlike memmove_s, the ranges must not overlap. On a destination too small it copies nothing
 	/// and returns an error.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int memcpy_s(void* p0, uint p1, void* p2, uint p3);
@@ -835,12 +993,12 @@ internal partial class Module1
 	/// StdCall, not ThisCall: the chain head is passed by address so a new block can be linked at
 	/// the front.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern CPlex* cwk(CPlex** p0, uint p1, uint p2);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void cwl(CPlex* p0);
@@ -853,7 +1011,7 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void cwn(COldFamilyTranslator* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern uint cwo(char* p0);
@@ -861,17 +1019,17 @@ internal partial class Module1
 	/// <summary>
 	/// Throws an MFC archive exception naming the given file. It never returns.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void AfxThrowArchiveException(int p0, char* p1);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void* cwp(uint p0);
 
-	[DllImport("", CallingConvention = CallingConvention.ThisCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.ThisCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int cwq(cl* p0);
@@ -884,12 +1042,12 @@ internal partial class Module1
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int InternalDllMain(HINSTANCE__* p0, uint p1, void* p2);
 
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern int AfxIsModuleDll();
 
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern HINSTANCE__* AfxGetInstanceHandleHelper();
@@ -909,7 +1067,7 @@ internal partial class Module1
 	/// <summary>
 	/// Ends the process with a runtime error code. It never returns.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern void _amsg_exit(int p0);
@@ -926,32 +1084,32 @@ internal partial class Module1
 	/// A value of 0 gives up the rest of the time slice without a real wait. This is used for
 	/// spinning while another thread finishes initialization.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.StdCall, EntryPoint = "", SetLastError = true)]
+	[DllImport("kernel32.dll", CallingConvention = CallingConvention.StdCall, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern void Sleep(uint p0);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern void cwr(string p0, Exception p1);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern void cwr(string p0);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern void cws();
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern void cwt(Exception p0, Exception p1);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern void cwu(EventHandler p0);
@@ -960,7 +1118,7 @@ internal partial class Module1
 	/// Runs registered exit handlers and flushes runtime state without ending the process. The host
 	/// keeps running afterward.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern void _cexit();
@@ -968,7 +1126,7 @@ internal partial class Module1
 	/// <summary>
 	/// Ends the process at once without unwinding. It never returns.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public static extern void terminate();
@@ -977,7 +1135,7 @@ internal partial class Module1
 	/// Used as a filter while unwinding. A second exception raised during the unwind is turned into
 	/// termination here.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern int __FrameUnwindFilter(_EXCEPTION_POINTERS* p0);
@@ -986,12 +1144,12 @@ internal partial class Module1
 	/// The result can only be turned back into the original pointer with _decode_pointer in the
 	/// same process. Storing or comparing the encoded value as a raw pointer gives wrong results.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void* _encode_pointer(void* p0);
 
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void* _decode_pointer(void* p0);
@@ -1000,8 +1158,59 @@ internal partial class Module1
 	/// The encoded form of null. Stored encoded pointers must be compared with this value, not with
 	/// null.
 	/// </summary>
-	[DllImport("", CallingConvention = CallingConvention.Cdecl, EntryPoint = "", SetLastError = true)]
+	[DllImport("__Internal", CallingConvention = CallingConvention.Cdecl, SetLastError = true)]
 	[MethodImpl(MethodImplOptions.Unmanaged)]
 	[SuppressUnmanagedCodeSecurity]
 	public unsafe static extern void* _encoded_null();
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern void bmz();
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public unsafe static extern C4.Library** bnb(NativeStd.NativeVhSlot* p0, uint p1);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern void bqr();
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public unsafe static extern CLibraryDescription** bqt(NativeStd.NativeYrSlot* p0, uint p1);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public unsafe static extern NativeStd.TreeContainer._Node* bzw(NativeStd.DequeContainer* p0, AtlValueBlock* p1);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public unsafe static extern NativeStd.ListContainer2.const_iterator* cbb(NativeStd.ListContainer2.const_iterator* p0);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public unsafe static extern NativeStd.ListContainer.const_iterator* cbo(NativeStd.ListContainer.const_iterator* p0);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public unsafe static extern NativeStd.DequeContainer.const_iterator* ccm(NativeStd.DequeContainer.const_iterator* p0);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public unsafe static extern NativeStd.DequeContainer.const_iterator* ccl(NativeStd.DequeContainer.const_iterator* p0);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public unsafe static extern void cdt(NativeStd.acj._Node* p0);
+
+	/// <summary>
+	/// Adds a function to the module's exit list, which runs when the module unloads.
+	/// </summary>
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public unsafe static extern int _atexit_m(delegate*<void> p0);
+
+	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
+	[SuppressUnmanagedCodeSecurity]
+	public static extern void btx();
 }

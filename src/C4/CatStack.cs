@@ -119,6 +119,18 @@ namespace C4
 		}
 
 		/// <summary>
+		/// Appends this node's id, then its parent's, up to the root.
+		/// </summary>
+		public void GetPathToRootReverse(List<Guid> pathToRoot)
+		{
+			pathToRoot.Add(Category.InternalName);
+			if (m_parent != null)
+			{
+				m_parent.GetPathToRootReverse(pathToRoot);
+			}
+		}
+
+		/// <summary>
 		/// Follows only nodes whose id is in the list, so a root-to-node path yields just that
 		/// chain.
 		/// </summary>

@@ -167,6 +167,123 @@ namespace C4
 			AddCategoryTree(linearized);
 		}
 
+		/// <summary>
+		/// Reads the source libraries' domains and category trees and the destination's table of
+		/// contents, and gives the destination each source domain that it lacks.
+		/// </summary>
+		private void Initialize(string[] catIds, string[] sourceLibIds, string destLibId, bool copySubCategories, bool merge)
+		{
+			m_srcCats = catIds;
+			m_arrSrcLibs = sourceLibIds;
+			m_bCopySubcategories = copySubCategories;
+			m_bMerge = merge;
+			Dictionary<string, string> libDisplayNames = new Dictionary<string, string>();
+			foreach (LibraryInfo library in ContentServiceMethods.GetLibraries(m_sc))
+			{
+				libDisplayNames.Add(library.Name, library.DisplayName);
+			}
+			m_srcLibs = new Dictionary<string, string>();
+			foreach (string srcLibId in sourceLibIds)
+			{
+				m_srcLibs.Add(srcLibId, libDisplayNames[srcLibId]);
+			}
+			m_destLib = new KeyValuePair<string, string>(destLibId, libDisplayNames[destLibId]);
+
+			m_mapLibToDomains = new Dictionary<string, Dictionary<string, Domain>>();
+			m_mapLibToCatTrees = new Dictionary<string, Dictionary<string, CatStack>>();
+			m_allDomains = new Dictionary<string, Domain>();
+			m_mapDomToCatTrees = new Dictionary<string, List<CatStack>>();
+			foreach (string srcLibId in sourceLibIds)
+			{
+				Dictionary<string, Domain> domains = new Dictionary<string, Domain>();
+				Dictionary<string, CatStack> catTrees = new Dictionary<string, CatStack>();
+				foreach (Domain domain in ContentServiceMethods.GetDomains(m_sc, srcLibId))
+				{
+					CatStack catTree = new CatStack(ContentServiceMethods.GetCategoryTree(m_sc, srcLibId, domain.Name), null);
+					domains[domain.Name] = domain;
+					catTrees[domain.Name] = catTree;
+					m_allDomains[domain.Name] = domain;
+					if (!m_mapDomToCatTrees.ContainsKey(domain.Name))
+					{
+						m_mapDomToCatTrees.Add(domain.Name, new List<CatStack>());
+					}
+					m_mapDomToCatTrees[domain.Name].Add(catTree);
+				}
+				m_mapLibToDomains.Add(srcLibId, domains);
+				m_mapLibToCatTrees.Add(srcLibId, catTrees);
+			}
+			m_mergedCategories = new Dictionary<string, CatStack>();
+			foreach (KeyValuePair<string, List<CatStack>> domainTrees in m_mapDomToCatTrees)
+			{
+				m_mergedCategories.Add(domainTrees.Key, CatStack.MergeTrees(domainTrees.Value));
+			}
+
+			XmlDocument toc = new XmlDocument();
+			toc.LoadXml(ContentServiceMethods.GetTableOfContents(m_sc, destLibId));
+			m_catsFromTOC = toc.DocumentElement;
+			m_destLibCatInfos = new Dictionary<string, CategoryTocInfo>();
+			foreach (XmlNode catNode in m_catsFromTOC.SelectNodes("//Category"))
+			{
+				CategoryTocInfo catInfo = new CategoryTocInfo(catNode);
+				m_destLibCatInfos.Add(catInfo.GetInternalName(), catInfo);
+			}
+			m_catsToBeCopied = new Dictionary<string, CategoryTocInfo>();
+
+			List<string> destDomains = new List<string>();
+			foreach (Domain domain in ContentServiceMethods.GetDomains(m_sc, destLibId))
+			{
+				destDomains.Add(domain.Name);
+			}
+			foreach (Domain domain in m_allDomains.Values)
+			{
+				if (!destDomains.Contains(domain.Name))
+				{
+					Domain destDomain = new Domain();
+					destDomain.Name = domain.Name;
+					destDomain.IsVisible = domain.IsVisible;
+					ContentServiceMethods.AddDomain(m_sc, destLibId, destDomain);
+				}
+			}
+
+			if (m_bProgBar)
+			{
+				m_strProgress = m_resMU.GetString("CopyCategoriesProgress");
+				m_progBar = new CopyToProgressBarForm();
+				m_progBar.Show();
+			}
+		}
+
+		/// <summary>
+		/// Parents must come before their children. A category that the destination lacks is added
+		/// under its parent, a root as its domain's root, and recorded in m_catsToBeCopied so it is
+		/// added once. One that the destination has is updated only when merging and newer.
+		/// </summary>
+		private void AddCategoryTree(List<CatStack> catTree)
+		{
+			string destLibId = ((KeyValuePair<string, string>)m_destLib).Key;
+			foreach (CatStack catStack in catTree)
+			{
+				Category category = catStack.Category;
+				string catId = category.InternalName.ToString();
+				CategoryTocInfo catInfo;
+				if (!m_destLibCatInfos.TryGetValue(catId, out catInfo) && !m_catsToBeCopied.TryGetValue(catId, out catInfo))
+				{
+					Guid parentId = catStack.m_parent == null ? Guid.Empty : catStack.m_parent.Category.InternalName;
+					ContentServiceMethods.AddCategory(m_sc, destLibId, parentId, category);
+					m_catsToBeCopied.Add(catId, new CategoryTocInfo(catId, category.DomainName, category.LastModDate, category.DisplayName1, destLibId));
+				}
+				else if (m_bMerge && category.LastModDateSpecified && category.LastModDate > (DateTime)catInfo.GetTimestamp())
+				{
+					ContentServiceMethods.UpdateCategory(m_sc, destLibId, category);
+				}
+				if (m_bProgBar)
+				{
+					m_progressCounter++;
+					m_progBar.SetProgress(m_strProgress, m_progressCounter);
+				}
+			}
+		}
+
 		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool bDisposing)
 		{
 		}

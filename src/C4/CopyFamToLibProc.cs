@@ -1,3 +1,4 @@
+using CCServerProxies.Content;
 using CCServerProxies.Security;
 using Connectivity.Library.Client.ContentCenter.Browse;
 using Connectivity.Library.Common.Resources;
@@ -68,6 +69,117 @@ namespace C4
 				}
 				// Throwing ex resets its stack trace to this method.
 				throw ex;
+			}
+		}
+
+		/// <summary>
+		/// Finds each family in the first source library, in the order given, whose contents list
+		/// it. Returns false when none of them is found.
+		/// </summary>
+		private bool Initialize(string[] familyIds, string[] sourceLibsIds, string destLibId, bool bMergeAllAvailableSrcLibs)
+		{
+			// The form comes first, so that a failure further on can close it.
+			if (m_bProgBar)
+			{
+				m_strProgress = m_resMU.GetString("CopyFamilyProgress");
+				m_progBar = new CopyToProgressBarForm();
+				m_progBar.Show();
+			}
+			m_bMergeAllAvailableSrcLibs = bMergeAllAvailableSrcLibs;
+			Dictionary<string, string> libDisplayNames = new Dictionary<string, string>();
+			foreach (LibraryInfo library in ContentServiceMethods.GetLibraries(m_sc))
+			{
+				libDisplayNames.Add(library.Name, library.DisplayName);
+			}
+			m_srcLibs = new Dictionary<string, string>();
+			foreach (string srcLibId in sourceLibsIds)
+			{
+				m_srcLibs.Add(srcLibId, libDisplayNames[srcLibId]);
+			}
+			m_destLib = new KeyValuePair<string, string>(destLibId, libDisplayNames[destLibId]);
+
+			m_toc = new XmlDocument();
+			m_toc.AppendChild(m_toc.CreateElement("TableOfContents"));
+			List<XmlNode> srcTocs = new List<XmlNode>();
+			foreach (string srcLibId in sourceLibsIds)
+			{
+				XmlDocument srcToc = new XmlDocument();
+				srcToc.LoadXml(ContentServiceMethods.GetTableOfContents(m_sc, srcLibId));
+				srcTocs.Add(m_toc.DocumentElement.AppendChild(m_toc.ImportNode(srcToc.DocumentElement, true)));
+			}
+
+			List<ValueType> srcFamsToLibs = new List<ValueType>();
+			List<string> foundFamIds = new List<string>();
+			foreach (string famId in familyIds)
+			{
+				for (int i = 0; i < sourceLibsIds.Length; i++)
+				{
+					if (srcTocs[i].SelectSingleNode($".//Family[@InternalName=\"{famId}\"]") != null)
+					{
+						srcFamsToLibs.Add(new KeyValuePair<string, string>(famId, sourceLibsIds[i]));
+						foundFamIds.Add(famId);
+						break;
+					}
+				}
+			}
+			m_srcFamsToLibs = srcFamsToLibs.ToArray();
+			GetFamsDisplayNames(foundFamIds.ToArray());
+			return m_srcFamsToLibs.Length > 0;
+		}
+
+		/// <summary>
+		/// Makes the categories that hold the families exist in the destination, copied without
+		/// their subcategories.
+		/// </summary>
+		private void PrepareCategories()
+		{
+			List<string> catIds = new List<string>();
+			List<string> srcLibIds = m_bMergeAllAvailableSrcLibs ? new List<string>(m_srcLibs.Keys) : new List<string>();
+			foreach (KeyValuePair<string, string> famToLib in m_srcFamsToLibs)
+			{
+				XmlNode famNode = m_toc.SelectSingleNode($"//Family[@InternalName=\"{famToLib.Key}\"]");
+				string catId = famNode.ParentNode.Attributes["InternalName"].Value;
+				if (!catIds.Contains(catId))
+				{
+					catIds.Add(catId);
+				}
+				if (!srcLibIds.Contains(famToLib.Value))
+				{
+					srcLibIds.Add(famToLib.Value);
+				}
+			}
+			string destLibId = ((KeyValuePair<string, string>)m_destLib).Key;
+			new CopyCatToLibProc(m_sc, false).CopyCategories(catIds.ToArray(), srcLibIds.ToArray(), destLibId, false, m_bMergeAllAvailableSrcLibs);
+		}
+
+		/// <summary>
+		/// Copies each family's whole object data under the same id, replacing a family that the
+		/// destination already has.
+		/// </summary>
+		private void ProcessCopyFamilies(ref string[] retFams)
+		{
+			string destLibId = ((KeyValuePair<string, string>)m_destLib).Key;
+			XmlDocument destToc = new XmlDocument();
+			destToc.LoadXml(ContentServiceMethods.GetTableOfContents(m_sc, destLibId));
+			List<string> copiedFams = new List<string>();
+			foreach (KeyValuePair<string, string> famToLib in m_srcFamsToLibs)
+			{
+				if (m_bProgBar)
+				{
+					m_progBar.SetProgress(string.Format(m_strProgress, m_displayNames[famToLib.Key]), copiedFams.Count + 1);
+				}
+				if (destToc.SelectSingleNode($"//Family[@InternalName=\"{famToLib.Key}\"]") != null)
+				{
+					ServerDeleteFamily(destLibId, famToLib.Key);
+				}
+				ObjectData famData = ContentServiceMethods.GetAllObjectData(m_sc, famToLib.Value, new Guid(famToLib.Key), Module1.LibrarySchemaNamespace, Module1.FamilyTypeName, null);
+				ContentServiceMethods.SetObjectData(m_sc, destLibId, famData);
+				copiedFams.Add(famToLib.Key);
+			}
+			retFams = copiedFams.ToArray();
+			if (m_bProgBar)
+			{
+				m_progBar.CloseForm();
 			}
 		}
 

@@ -23,10 +23,10 @@ namespace C4
 		/// </summary>
 		public unsafe void ReadFromXml(string strLibConfigXml)
 		{
-			IntPtr bstr = Marshal.StringToBSTR(strLibConfigXml);
+			IntPtr bstr = System.Runtime.InteropServices.Marshal.StringToBSTR(strLibConfigXml);
 			char* pXml = (char*)bstr.ToPointer();
 			int hr = Module1.cvc(m_pLibraryConfig, pXml);
-			Marshal.FreeBSTR(bstr);
+			System.Runtime.InteropServices.Marshal.FreeBSTR(bstr);
 			if (hr < 0)
 			{
 				throw new Exception("Failed to read from config xml");
