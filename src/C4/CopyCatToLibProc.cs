@@ -177,11 +177,7 @@ namespace C4
 			m_arrSrcLibs = sourceLibIds;
 			m_bCopySubcategories = copySubCategories;
 			m_bMerge = merge;
-			Dictionary<string, string> libDisplayNames = new Dictionary<string, string>();
-			foreach (LibraryInfo library in ContentServiceMethods.GetLibraries(m_sc))
-			{
-				libDisplayNames.Add(library.Name, library.DisplayName);
-			}
+			Dictionary<string, string> libDisplayNames = GetLibDisplayNames(m_sc);
 			m_srcLibs = new Dictionary<string, string>();
 			foreach (string srcLibId in sourceLibIds)
 			{
@@ -251,6 +247,19 @@ namespace C4
 				m_progBar = new CopyToProgressBarForm();
 				m_progBar.Show();
 			}
+		}
+
+		/// <summary>
+		/// Each library on the server, by id, with its display name.
+		/// </summary>
+		internal static Dictionary<string, string> GetLibDisplayNames(SecurityContext sc)
+		{
+			Dictionary<string, string> libDisplayNames = new Dictionary<string, string>();
+			foreach (LibraryInfo library in ContentServiceMethods.GetLibraries(sc))
+			{
+				libDisplayNames.Add(library.Name, library.DisplayName);
+			}
+			return libDisplayNames;
 		}
 
 		/// <summary>

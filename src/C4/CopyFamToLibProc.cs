@@ -86,11 +86,7 @@ namespace C4
 				m_progBar.Show();
 			}
 			m_bMergeAllAvailableSrcLibs = bMergeAllAvailableSrcLibs;
-			Dictionary<string, string> libDisplayNames = new Dictionary<string, string>();
-			foreach (LibraryInfo library in ContentServiceMethods.GetLibraries(m_sc))
-			{
-				libDisplayNames.Add(library.Name, library.DisplayName);
-			}
+			Dictionary<string, string> libDisplayNames = CopyCatToLibProc.GetLibDisplayNames(m_sc);
 			m_srcLibs = new Dictionary<string, string>();
 			foreach (string srcLibId in sourceLibsIds)
 			{
