@@ -68,4 +68,25 @@ public class CopyCategoriesTests
 
 		Assert.Equal("Root(A renamed(A1))", ServerData.Tree(dest, "Mech"));
 	}
+
+	[Fact]
+	public void ANewerParentInALaterSourceKeepsTheSubcategoriesOfBoth()
+	{
+		DateTime old = new DateTime(2020, 1, 1), newer = new DateTime(2024, 1, 1);
+		string first = ServerData.AddLibrary(), second = ServerData.AddLibrary(), dest = ServerData.AddLibrary();
+		ServerData.AddDomain(first, "Mech");
+		ServerData.AddDomain(second, "Mech");
+		Category root = ServerData.AddCategory(first, null, ServerData.NewCategory("Mech", "Root", old));
+		Category gears = ServerData.AddCategory(first, root, ServerData.NewCategory("Mech", "Gears", old));
+		Category spur = ServerData.AddCategory(first, gears, ServerData.NewCategory("Mech", "Spur", old));
+		ServerData.AddCategory(second, null, root);
+		gears.DisplayName1 = "Gears 2024";
+		gears.LastModDate = newer;
+		ServerData.AddCategory(second, root, gears);
+		Category bevel = ServerData.AddCategory(second, gears, ServerData.NewCategory("Mech", "Bevel", newer));
+
+		new CopyCatToLibProc(ServerData.Sc, false).CopyCategories(new[] { spur.InternalName.ToString(), bevel.InternalName.ToString() }, new[] { first, second }, dest, true, false);
+
+		Assert.Equal("Root(Gears 2024(Spur,Bevel))", ServerData.Tree(dest, "Mech"));
+	}
 }

@@ -36,8 +36,9 @@ namespace C4
 
 		/// <summary>
 		/// Merges several trees keyed by InternalName. A parent always precedes its children in the
-		/// linearized order, so the parent lookup succeeds. A duplicate replaces the stored node
-		/// only when both dates are specified and the new one is later.
+		/// linearized order, so the parent lookup succeeds. A duplicate's category replaces the
+		/// stored node's category, which keeps its place in the tree, only when both dates are
+		/// specified and the new one is later.
 		/// </summary>
 		public static CatStack MergeTrees(List<CatStack> catHolderRoots)
 		{
@@ -72,7 +73,7 @@ namespace C4
 								CCServerProxies.Content.Category oldCat = existing.Category;
 								if (oldCat.LastModDateSpecified && newCat.LastModDate > oldCat.LastModDate)
 								{
-									mergedCats[cat.Category.InternalName] = cat;
+									existing.Category = newCat;
 								}
 							}
 						}
