@@ -388,8 +388,7 @@ internal partial class Module1
         {
             Icon iconFile = new Icon(catIconNode.Attributes["FullFileName"].Value.ToString());
             MemoryStream ms = new MemoryStream();
-            // The stream is closed even if saving the icon fails. The Icon object itself is not
-            // disposed here.
+            // The stream and the icon are closed even if saving the icon fails.
             try
             {
                 iconFile.Save(ms);
@@ -400,6 +399,7 @@ internal partial class Module1
             finally
             {
                 ms.Close();
+                iconFile.Dispose();
             }
         }
 

@@ -411,9 +411,15 @@ internal partial class Module1
                     File.SetAttributes(filePath, FileAttributes.Normal);
                 FileStream stream = new FileStream(filePath, FileMode.Create);
                 BinaryWriter writer = new BinaryWriter(stream);
-                writer.Write(templateData);
-                writer.Close();
-                stream.Close();
+                try
+                {
+                    writer.Write(templateData);
+                }
+                finally
+                {
+                    writer.Close();
+                    stream.Close();
+                }
             }
         }
         return true;
@@ -451,9 +457,10 @@ internal partial class Module1
     [return: MarshalAs(UnmanagedType.U1)]
     internal unsafe static bool ParseIsoDateToOADate(char** pbstrISO8601Date, double* pRetVal)
     {
-        // DateTime.Parse uses the current culture and throws on malformed input; no exception is
-        // caught, so the method never returns false.
-        DateTime date = DateTime.Parse(new string(*pbstrISO8601Date));
+        // The date is parsed with the current culture; malformed input gives false.
+        DateTime date;
+        if (!DateTime.TryParse(new string(*pbstrISO8601Date), out date))
+            return false;
         *pRetVal = date.ToOADate();
         return true;
     }

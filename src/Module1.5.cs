@@ -117,7 +117,7 @@ internal partial class Module1
 	}
 
 	/// <summary>
-	/// Allocates 128 bytes, which holds 32 eight-byte entries on a 64-bit process. Begin and end
+	/// Allocates room for 32 pointer-sized entries, as many as the size it records. Begin and end
 	/// start equal, so the list is empty.
 	/// </summary>
 	[DebuggerStepThrough]
@@ -126,7 +126,7 @@ internal partial class Module1
 		int result = 0;
 		if (EnterCrtScopeChecked())
 		{
-			IntPtr buffer = Marshal.AllocHGlobal(128);
+			IntPtr buffer = Marshal.AllocHGlobal(32 * IntPtr.Size);
 			bcf = (delegate*<void>*)_encode_pointer(buffer.ToPointer());
 			bcg = bcf;
 			bce = 32u;
@@ -143,7 +143,7 @@ internal partial class Module1
 	{
 		if (EnterCrtScopeChecked())
 		{
-			IntPtr buffer = Marshal.AllocHGlobal(128);
+			IntPtr buffer = Marshal.AllocHGlobal(32 * IntPtr.Size);
 			__onexitbegin_app_domain = (delegate*<void>*)_encode_pointer(buffer.ToPointer());
 			__onexitend_app_domain = __onexitbegin_app_domain;
 			__exit_list_size_app_domain = 32u;

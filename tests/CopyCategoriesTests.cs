@@ -89,4 +89,14 @@ public class CopyCategoriesTests
 
 		Assert.Equal("Root(Gears 2024(Spur,Bevel))", ServerData.Tree(dest, "Mech"));
 	}
+
+	[Fact]
+	public void AFailureInTheVisibleStepReachesTheCaller()
+	{
+		string source = ServerData.AddLibrary(), dest = ServerData.AddLibrary();
+		ServerData.AddDomain(source, "Mech");
+		ServerData.AddCategory(source, null, ServerData.NewCategory("Mech", "Root"));
+
+		Assert.ThrowsAny<Exception>(() => new CopyCatToLibProc(ServerData.Sc, true).CopyCategories(new[] { Guid.NewGuid().ToString() }, new[] { source }, dest, false, false));
+	}
 }

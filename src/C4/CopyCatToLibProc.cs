@@ -65,8 +65,8 @@ namespace C4
 		}
 
 		/// <summary>
-		/// Hidden domains are copied before visible ones. Exceptions from the visible step are
-		/// caught, and only the progress form is closed.
+		/// Hidden domains are copied before visible ones. An exception from the visible step closes
+		/// the progress form and is rethrown.
 		/// </summary>
 		public void CopyCategories(string[] catIds, string[] sourceLibIds, string destLibId, [MarshalAs(UnmanagedType.U1)] bool copySubCategories, [MarshalAs(UnmanagedType.U1)] bool merge)
 		{
@@ -86,6 +86,7 @@ namespace C4
 						progBar.CloseForm();
 					}
 				}
+				throw;
 			}
 		}
 
