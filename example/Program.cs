@@ -38,7 +38,7 @@ internal static unsafe class Program
 		ManagedCentrum centrum = new ManagedCentrum();
 		centrum.GetLibraryConfig().ReadFromXml($"<Libraries><Library LongId=\"{dest.LongId}\" ReadOnly=\"true\"/></Libraries>");
 		Console.WriteLine("Centrum refreshed: " + centrum.Refresh());
-		Centrum* native = Module1.cug();
+		Centrum* native = Module1.GetCentrum();
 		for (int i = 0; i < native->LibraryCount; i++)
 		{
 			ManagedLibrary library = new ManagedLibrary(native->Libraries[i]);

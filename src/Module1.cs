@@ -414,7 +414,7 @@ internal partial class Module1
 	public unsafe static extern void _CxxThrowException(void* p0, _s__ThrowInfo* p1);
 
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static Centrum* cug()
+	public unsafe static Centrum* GetCentrum()
 	{
 		// The wrappers keep raw pointers, so the centrum and its configurations live in unmanaged
 		// memory that never moves.
@@ -438,7 +438,7 @@ internal partial class Module1
 	/// </summary>
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
-	public unsafe static bool cuh(Centrum* p0)
+	public unsafe static bool RefreshCentrum(Centrum* centrum)
 	{
 		CCServerProxies.Content.LibraryInfo[] serverLibraries;
 		try
@@ -458,7 +458,7 @@ internal partial class Module1
 			libraryInfos.Add(serverLibrary.LongId, serverLibrary);
 		}
 		List<int> longIds = new List<int>(libraryInfos.Keys);
-		foreach (CLibraryConfig* config in new CLibraryConfig*[] { p0->Main, p0->Inherited })
+		foreach (CLibraryConfig* config in new CLibraryConfig*[] { centrum->Main, centrum->Inherited })
 		{
 			for (int i = 0; i < config->Count; i++)
 			{
@@ -473,15 +473,15 @@ internal partial class Module1
 		{
 			// A library met before keeps its memory, so pointers taken from an earlier refresh
 			// stay valid.
-			Library* library = FindLibrary(p0, longIds[i]);
+			Library* library = FindLibrary(centrum, longIds[i]);
 			if (library == null)
 			{
 				library = (Library*)Marshal.AllocHGlobal(sizeof(Library));
 			}
 			CCServerProxies.Content.LibraryInfo serverLibrary;
 			libraryInfos.TryGetValue(longIds[i], out serverLibrary);
-			CLibraryDescription* main = FindDescription(p0->Main, longIds[i]);
-			CLibraryDescription* inherited = FindDescription(p0->Inherited, longIds[i]);
+			CLibraryDescription* main = FindDescription(centrum->Main, longIds[i]);
+			CLibraryDescription* inherited = FindDescription(centrum->Inherited, longIds[i]);
 			library->LongId = longIds[i];
 			library->Available = serverLibrary != null;
 			library->Standard = serverLibrary != null && serverLibrary.IsStandard;
@@ -491,9 +491,9 @@ internal partial class Module1
 			library->ReadOnly = (serverLibrary != null && serverLibrary.IsReadOnly) || (main != null && main->ReadOnly) || (inherited != null && inherited->ReadOnly);
 			libraries[i] = library;
 		}
-		Marshal.FreeHGlobal((IntPtr)p0->Libraries);
-		p0->Libraries = libraries;
-		p0->LibraryCount = longIds.Count;
+		Marshal.FreeHGlobal((IntPtr)centrum->Libraries);
+		centrum->Libraries = libraries;
+		centrum->LibraryCount = longIds.Count;
 		return true;
 	}
 
@@ -512,15 +512,15 @@ internal partial class Module1
 	public unsafe static extern Library* cuk(Centrum* p0, AtlValueBlock* p1);
 
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static CLibraryConfig* cul(Centrum* p0)
+	public unsafe static CLibraryConfig* GetMainLibraryConfig(Centrum* centrum)
 	{
-		return p0->Main;
+		return centrum->Main;
 	}
 
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static CLibraryConfig* cum(Centrum* p0)
+	public unsafe static CLibraryConfig* GetInheritedLibraryConfig(Centrum* centrum)
 	{
-		return p0->Inherited;
+		return centrum->Inherited;
 	}
 
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
@@ -575,37 +575,37 @@ internal partial class Module1
 	public unsafe static extern AtlValueBlock* cuu(Library* p0, AtlValueBlock* p1);
 
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static int cuv(Library* p0)
+	public unsafe static int GetLibraryLongId(Library* library)
 	{
-		return p0->LongId;
+		return library->LongId;
 	}
 
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
-	public unsafe static bool cuw(Library* p0)
+	public unsafe static bool IsLibraryReadOnly(Library* library)
 	{
-		return p0->ReadOnly;
+		return library->ReadOnly;
 	}
 
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
-	public unsafe static bool cux(Library* p0)
+	public unsafe static bool IsLibraryConfigured(Library* library)
 	{
-		return p0->Configured;
+		return library->Configured;
 	}
 
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
-	public unsafe static bool cuy(Library* p0)
+	public unsafe static bool IsLibraryConfiguredAsMain(Library* library)
 	{
-		return p0->ConfiguredAsMain;
+		return library->ConfiguredAsMain;
 	}
 
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
-	public unsafe static bool cuz(Library* p0)
+	public unsafe static bool IsLibraryConfiguredAsInherited(Library* library)
 	{
-		return p0->ConfiguredAsInherited;
+		return library->ConfiguredAsInherited;
 	}
 
 	/// <summary>
@@ -615,29 +615,29 @@ internal partial class Module1
 	[MethodImpl(MethodImplOptions.Unmanaged | MethodImplOptions.PreserveSig)]
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
-	public unsafe static extern bool cva(AtlValueBlock* p0);
+	public unsafe static extern bool IsLibraryStandard(AtlValueBlock* p0);
 
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
-	public unsafe static bool cva(Library* p0)
+	public unsafe static bool IsLibraryStandard(Library* library)
 	{
-		return p0->Standard;
+		return library->Standard;
 	}
 
 	[SuppressUnmanagedCodeSecurity]
 	[return: MarshalAs(UnmanagedType.U1)]
-	public unsafe static bool cvb(Library* p0)
+	public unsafe static bool IsLibraryAvailable(Library* library)
 	{
-		return p0->Available;
+		return library->Available;
 	}
 
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static int cvc(CLibraryConfig* p0, char* p1)
+	public unsafe static int ReadLibraryConfigXml(CLibraryConfig* config, char* xml)
 	{
 		XmlDocument document = new XmlDocument();
 		try
 		{
-			document.LoadXml(new string(p1));
+			document.LoadXml(new string(xml));
 		}
 		catch (XmlException ex)
 		{
@@ -654,9 +654,9 @@ internal partial class Module1
 			// A missing ReadOnly attribute reads as false.
 			descriptions[i].ReadOnly = libraryElement.GetAttribute("ReadOnly") == "true";
 		}
-		Marshal.FreeHGlobal((IntPtr)p0->Descriptions);
-		p0->Descriptions = descriptions;
-		p0->Count = libraryNodes.Count;
+		Marshal.FreeHGlobal((IntPtr)config->Descriptions);
+		config->Descriptions = descriptions;
+		config->Count = libraryNodes.Count;
 		return 0;
 	}
 
@@ -665,11 +665,11 @@ internal partial class Module1
 	public unsafe static extern int cvd(CLibraryConfig* p0, char** p1);
 
 	[SuppressUnmanagedCodeSecurity]
-	public unsafe static void cve(CLibraryConfig* p0)
+	public unsafe static void ClearLibraryConfig(CLibraryConfig* config)
 	{
-		Marshal.FreeHGlobal((IntPtr)p0->Descriptions);
-		p0->Descriptions = null;
-		p0->Count = 0;
+		Marshal.FreeHGlobal((IntPtr)config->Descriptions);
+		config->Descriptions = null;
+		config->Count = 0;
 	}
 
 	private static readonly object CentrumLock = new object();

@@ -9,7 +9,7 @@ public unsafe class ConfigurationTests
 	/// </summary>
 	private static Library* FindLibrary(int longId)
 	{
-		Centrum* centrum = Module1.cug();
+		Centrum* centrum = Module1.GetCentrum();
 		for (int i = 0; i < centrum->LibraryCount; i++)
 		{
 			if (centrum->Libraries[i]->LongId == longId)
@@ -49,8 +49,8 @@ public unsafe class ConfigurationTests
 		Assert.False(inherited.GetIsConfiguredAsMain());
 		Assert.True(inherited.GetIsConfiguredAsInherited());
 		Assert.False(inherited.GetIsStandard());
-		Assert.True(new ManagedLibraryDescription(Module1.cul(Module1.cug())->Descriptions).GetIsReadOnly());
-		Assert.False(new ManagedLibraryDescription(Module1.cum(Module1.cug())->Descriptions).GetIsReadOnly());
+		Assert.True(new ManagedLibraryDescription(Module1.GetMainLibraryConfig(Module1.GetCentrum())->Descriptions).GetIsReadOnly());
+		Assert.False(new ManagedLibraryDescription(Module1.GetInheritedLibraryConfig(Module1.GetCentrum())->Descriptions).GetIsReadOnly());
 	}
 
 	[Fact]
@@ -62,7 +62,7 @@ public unsafe class ConfigurationTests
 		Exception ex = Assert.Throws<Exception>(() => config.ReadFromXml("<Config><Library"));
 
 		Assert.Equal("Failed to read from config xml", ex.Message);
-		CLibraryConfig* native = Module1.cul(Module1.cug());
+		CLibraryConfig* native = Module1.GetMainLibraryConfig(Module1.GetCentrum());
 		Assert.Equal(1, native->Count);
 		Assert.Equal(7, native->Descriptions[0].LongId);
 	}

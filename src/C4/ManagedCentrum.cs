@@ -10,18 +10,18 @@ namespace C4
 		private unsafe Centrum* mpCentrum;
 		public unsafe ManagedCentrum()
 		{
-			mpCentrum = Module1.cug();
+			mpCentrum = Module1.GetCentrum();
 		}
 
 		// public methods
 		public unsafe ManagedLibraryConfig GetLibraryConfig()
 		{
-			return new ManagedLibraryConfig(Module1.cul(mpCentrum));
+			return new ManagedLibraryConfig(Module1.GetMainLibraryConfig(mpCentrum));
 		}
 
 		public unsafe ManagedLibraryConfig GetLibraryConfigInherited()
 		{
-			return new ManagedLibraryConfig(Module1.cum(mpCentrum));
+			return new ManagedLibraryConfig(Module1.GetInheritedLibraryConfig(mpCentrum));
 		}
 
 		/// <summary>
@@ -35,7 +35,7 @@ namespace C4
 			{
 				return false;
 			}
-			return Module1.cuh(pCentrum);
+			return Module1.RefreshCentrum(pCentrum);
 		}
 	}
 }

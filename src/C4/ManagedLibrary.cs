@@ -20,43 +20,43 @@ namespace C4
 		// properties
 		public unsafe int GetLongId()
 		{
-			return Module1.cuv(mpLibrary);
+			return Module1.GetLibraryLongId(mpLibrary);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool GetIsReadOnly()
 		{
-			return Module1.cuw(mpLibrary);
+			return Module1.IsLibraryReadOnly(mpLibrary);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool GetIsConfigured()
 		{
-			return Module1.cux(mpLibrary);
+			return Module1.IsLibraryConfigured(mpLibrary);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool GetIsConfiguredAsMain()
 		{
-			return Module1.cuy(mpLibrary);
+			return Module1.IsLibraryConfiguredAsMain(mpLibrary);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool GetIsConfiguredAsInherited()
 		{
-			return Module1.cuz(mpLibrary);
+			return Module1.IsLibraryConfiguredAsInherited(mpLibrary);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool GetIsAvailable()
 		{
-			return Module1.cvb(mpLibrary);
+			return Module1.IsLibraryAvailable(mpLibrary);
 		}
 
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool GetIsStandard()
 		{
-			return Module1.cva(mpLibrary);
+			return Module1.IsLibraryStandard(mpLibrary);
 		}
 	}
 }

@@ -25,7 +25,7 @@ namespace C4
 		{
 			IntPtr bstr = System.Runtime.InteropServices.Marshal.StringToBSTR(strLibConfigXml);
 			char* pXml = (char*)bstr.ToPointer();
-			int hr = Module1.cvc(m_pLibraryConfig, pXml);
+			int hr = Module1.ReadLibraryConfigXml(m_pLibraryConfig, pXml);
 			System.Runtime.InteropServices.Marshal.FreeBSTR(bstr);
 			if (hr < 0)
 			{
@@ -35,7 +35,7 @@ namespace C4
 
 		public unsafe void Clear()
 		{
-			Module1.cve(m_pLibraryConfig);
+			Module1.ClearLibraryConfig(m_pLibraryConfig);
 		}
 
 	}
