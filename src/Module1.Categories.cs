@@ -285,7 +285,7 @@ internal partial class Module1
             int intCatParam = 0;
             foreach (schemaCatParamType catparam in schemaCat.CategoryParameter)
             {
-                CCServerProxies.Content.CategoryParameter catparm = Module1.beu(catparam);
+                CCServerProxies.Content.CategoryParameter catparm = Module1.BuildCategoryParameter(catparam);
                 caterams[intCatParam] = catparm;
                 intCatParam++;
             }
@@ -345,7 +345,7 @@ internal partial class Module1
                     break;
                 case "DisplayName":
                     cxfCategory.DisplayName1 = xattr.Value;
-                    cxfCategory.DisplayName = bes(xattr.Value);
+                    cxfCategory.DisplayName = CreateDisplayName(xattr.Value);
                     break;
                 //Category attributes that map to Attributes element
                 case "Mnemonic":
@@ -460,7 +460,7 @@ internal partial class Module1
             if (xattr.Name == "DisplayName")
             {
                 cps.DisplayName1 = xattr.Value;
-                cps.DisplayName = bes(xattr.Value);
+                cps.DisplayName = CreateDisplayName(xattr.Value);
             }
             if (xattr.Name == "ValueType")
             {
@@ -542,7 +542,7 @@ internal partial class Module1
     }
 
     //Create the localized display name, in the current UI culture
-    internal static CCServerProxies.Content.Value[] bes(string displayName)
+    internal static CCServerProxies.Content.Value[] CreateDisplayName(string displayName)
     {
         CCServerProxies.Content.Value dispName = new CCServerProxies.Content.Value();
         dispName.lang = System.Globalization.CultureInfo.CurrentUICulture.Name;
@@ -551,7 +551,7 @@ internal partial class Module1
     }
 
     //Create a Category parameter from a schema parameter, as ParseCategoryParameter does from XML
-    internal static CCServerProxies.Content.CategoryParameter beu(schemaCatParamType schemaParam)
+    internal static CCServerProxies.Content.CategoryParameter BuildCategoryParameter(schemaCatParamType schemaParam)
     {
         CCServerProxies.Content.CategoryParameter cps = new CCServerProxies.Content.CategoryParameter();
         // InternalName and UsesDefinition must be valid GUID text, or the Guid constructor throws
@@ -586,7 +586,7 @@ internal partial class Module1
 
         if (schemaParam.CategoryParameter != null)
         {
-            cps.CategoryParameter1 = schemaParam.CategoryParameter.Select(beu).ToArray();
+            cps.CategoryParameter1 = schemaParam.CategoryParameter.Select(BuildCategoryParameter).ToArray();
         }
         return cps;
     }

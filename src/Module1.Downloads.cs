@@ -349,8 +349,8 @@ internal partial class Module1
             return false;
         }
         // The icon bytes, which may still be null if the server returned none, are handed on to
-        // bub together with the destination path.
-        return bub(iconData, path);
+        // WriteIconFile together with the destination path.
+        return WriteIconFile(iconData, path);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
@@ -364,8 +364,7 @@ internal partial class Module1
         try
         {
             Guid familyGuid = new Guid(new string(familyGuidStr));
-            string schemaNamespace = "http://www.autodesk.com/msd/plm/schema/library";
-            templateIndexes = CCServerProxies.Content.ContentServiceMethods.GetObjectDataIndexes(securityContext, library, familyGuid, schemaNamespace, "Family", schemaNamespace, "Template");
+            templateIndexes = CCServerProxies.Content.ContentServiceMethods.GetObjectDataIndexes(securityContext, library, familyGuid, LibrarySchemaNamespace, FamilyTypeName, LibrarySchemaNamespace, "Template");
         }
         catch (Exception ex)
         {
@@ -429,7 +428,7 @@ internal partial class Module1
     /// Writes the icon bytes to the file at the path. No bytes, or a write that fails, gives false.
     /// </summary>
     [return: MarshalAs(UnmanagedType.U1)]
-    internal unsafe static bool bub(byte[] iconData, char* path)
+    internal unsafe static bool WriteIconFile(byte[] iconData, char* path)
     {
         if (iconData == null || iconData.Length == 0)
             return false;
