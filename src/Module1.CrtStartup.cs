@@ -14,7 +14,7 @@ internal partial class Module1
 	[return: MarshalAs(UnmanagedType.U1)]
 	internal static bool HasLockObject()
 	{
-		return cta() != null;
+		return GetLockObject() != null;
 	}
 
 	/// <summary>
@@ -30,35 +30,36 @@ internal partial class Module1
 			// The exit list is cleared before the lock object is published, so a new scope never
 			// sees a stale list.
 			ExitListPointer = null;
-			csz(lockObject);
-			BufferLength = 0;
+			SetLockObject(lockObject);
+			ScopeCount = 0;
 		}
-		BufferLength += 1;
+		ScopeCount += 1;
 	}
 
 	/// <summary>
-	/// Each call must pair with EnterCrtScope. When the count returns to zero, ctb is called.
+	/// Each call must pair with EnterCrtScope. When the count returns to zero, ClearLockObject is
+	/// called.
 	/// </summary>
 	[DebuggerStepThrough]
 	internal static void LeaveCrtScope()
 	{
-		BufferLength -= 1;
-		if (BufferLength == 0)
+		ScopeCount -= 1;
+		if (ScopeCount == 0)
 		{
-			ctb();
+			ClearLockObject();
 		}
 	}
 
 	[DebuggerStepThrough]
 	internal static void EnterLock()
 	{
-		Monitor.Enter(cta());
+		Monitor.Enter(GetLockObject());
 	}
 
 	[DebuggerStepThrough]
 	internal static void ExitLock()
 	{
-		Monitor.Exit(cta());
+		Monitor.Exit(GetLockObject());
 	}
 
 	/// <summary>
@@ -72,7 +73,7 @@ internal partial class Module1
 		bool entered = false;
 		if (HasLockObject())
 		{
-			Monitor.Enter(cta());
+			Monitor.Enter(GetLockObject());
 			entered = true;
 		}
 		return entered;
@@ -89,7 +90,7 @@ internal partial class Module1
 		bool exited = false;
 		if (HasLockObject())
 		{
-			Monitor.Exit(cta());
+			Monitor.Exit(GetLockObject());
 			exited = true;
 		}
 		return exited;
@@ -109,10 +110,10 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal static void ReleaseCrtScope()
 	{
-		BufferLength -= 1;
-		if (BufferLength == 0)
+		ScopeCount -= 1;
+		if (ScopeCount == 0)
 		{
-			ctb();
+			ClearLockObject();
 		}
 	}
 
@@ -127,9 +128,9 @@ internal partial class Module1
 		if (EnterCrtScopeChecked())
 		{
 			IntPtr buffer = Marshal.AllocHGlobal(32 * IntPtr.Size);
-			bcf = (delegate*<void>*)_encode_pointer(buffer.ToPointer());
-			bcg = bcf;
-			bce = 32u;
+			__onexitbegin_m = (delegate*<void>*)_encode_pointer(buffer.ToPointer());
+			__onexitend_m = __onexitbegin_m;
+			__exit_list_size = 32u;
 			result = 1;
 		}
 		return result;
@@ -154,7 +155,7 @@ internal partial class Module1
 	[DebuggerStepThrough]
 	internal static ModuleHandle GetThisModuleHandle()
 	{
-		return typeof(b.ThisModule).Module.ModuleHandle;
+		return typeof(CrtImplementationDetails.ThisModule).Module.ModuleHandle;
 	}
 
 	/// <summary>
@@ -180,22 +181,22 @@ internal partial class Module1
 	/// in slots, like __onexitbegin_app_domain and its siblings.
 	/// </summary>
 	[FixedAddressValueType]
-	internal unsafe static delegate*<void>* bcf;
+	internal unsafe static delegate*<void>* __onexitbegin_m;
 
 	[FixedAddressValueType]
-	internal unsafe static delegate*<void>* bcg;
+	internal unsafe static delegate*<void>* __onexitend_m;
 
 	[FixedAddressValueType]
-	internal static uint bce;
+	internal static uint __exit_list_size;
 
 	[DebuggerStepThrough]
-	internal static object cta()
+	internal static object GetLockObject()
 	{
 		return LockObject;
 	}
 
 	[DebuggerStepThrough]
-	internal static void csz(object lockObject)
+	internal static void SetLockObject(object lockObject)
 	{
 		LockObject = lockObject;
 	}
@@ -204,7 +205,7 @@ internal partial class Module1
 	/// Drops the lock object when the last scope ends.
 	/// </summary>
 	[DebuggerStepThrough]
-	internal static void ctb()
+	internal static void ClearLockObject()
 	{
 		LockObject = null;
 	}

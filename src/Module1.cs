@@ -23,22 +23,22 @@ internal partial class Module1
 	/// pointer while managed code runs.
 	/// </summary>
 	[FixedAddressValueType]
-	internal static b.Progress.State CurrentProgressState;
+	internal static CrtImplementationDetails.Progress.State CurrentProgressState;
 
 	[FixedAddressValueType]
 	internal static bool IsProgressActive;
 
 	[FixedAddressValueType]
-	internal static b.Progress.State PreviousProgressState;
+	internal static CrtImplementationDetails.Progress.State PreviousProgressState;
 
 	[FixedAddressValueType]
 	internal static int ProgressStepCount;
 
 	[FixedAddressValueType]
-	internal static b.Progress.State LastProgressState;
+	internal static CrtImplementationDetails.Progress.State LastProgressState;
 
 	[FixedAddressValueType]
-	internal static b.Progress.State TargetProgressState;
+	internal static CrtImplementationDetails.Progress.State TargetProgressState;
 
 	/// <summary>
 	/// Fixed address because native exit handling reads this size by pointer. It counts slots in
@@ -69,7 +69,7 @@ internal partial class Module1
 	internal unsafe static void* ExitListPointer;
 
 	[FixedAddressValueType]
-	internal static int BufferLength;
+	internal static int ScopeCount;
 
 	/// <summary>
 	/// ThisCall: the first argument is the native object the call acts on, and it must point to a

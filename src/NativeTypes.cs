@@ -42,7 +42,7 @@ using System.Runtime.CompilerServices;
 [NativeCppClass] internal struct runtime_error { }
 [NativeCppClass] internal struct tagVARIANT { }
 
-namespace b
+namespace CrtImplementationDetails
 {
 	// The C++ runtime's own managed types.
 	internal static class Progress { internal enum State { NotStarted, Started, Finished } }
