@@ -11,7 +11,7 @@ namespace C4
 		[FieldOffset(0)]
 		public int LongId;
 
-		// ManagedLibraryDescription.GetIsReadOnly and Module1.HasLibraryFlag read this byte.
+		// Module1.HasLibraryFlag reads this byte by its offset.
 		[FieldOffset(16)]
 		public bool ReadOnly;
 	}

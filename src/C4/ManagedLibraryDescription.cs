@@ -20,8 +20,7 @@ namespace C4
 		[return: MarshalAs(UnmanagedType.U1)]
 		public unsafe bool GetIsReadOnly()
 		{
-			// Reads the read-only flag as one byte at offset 16 of the native object.
-			return *((byte*)m_pLibraryDescription + 16) != 0;
+			return m_pLibraryDescription->ReadOnly;
 		}
 	}
 }
